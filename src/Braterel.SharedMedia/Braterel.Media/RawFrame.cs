@@ -1,0 +1,4 @@
+namespace Braterel.Media
+{
+    public record RawFrame(byte[] Buffer, int Width, int Height);
+}
