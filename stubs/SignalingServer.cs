@@ -1,5 +1,4 @@
 // Stand-in for the signaling server: each client gets its own LocalNetwork of this process.
-using System.Collections.Generic;
 using System.Text.Json;
 using Braterel.Net;
 using WebSocketSharp;
@@ -8,7 +7,6 @@ using WebSocketSharp.Server;
 public class SignalingServer : WebSocketBehavior
 {
     static object sLock = new object();
-    static List<SignalingServer> sClients = new List<SignalingServer>();
 
     LocalNetwork mNetwork = new LocalNetwork();
 
@@ -17,14 +15,6 @@ public class SignalingServer : WebSocketBehavior
         WebSocketServer server = new WebSocketServer(url);
         server.AddWebSocketService<SignalingServer>("/");
         server.Start();
-    }
-
-    protected override void OnOpen()
-    {
-        lock (sLock)
-        {
-            sClients.Add(this);
-        }
     }
 
     protected override void OnMessage(MessageEventArgs e)
@@ -52,15 +42,14 @@ public class SignalingServer : WebSocketBehavior
     {
         lock (sLock)
         {
-            sClients.Remove(this);
             mNetwork.Dispose();
             SendEvents();
         }
     }
 
-    static void SendEvents()
+    void SendEvents()
     {
-        foreach (SignalingServer client in sClients)
+        foreach (SignalingServer client in Sessions.Sessions)
         {
             NetworkEvent evt;
             while (client.mNetwork.Dequeue(out evt))

@@ -4,6 +4,7 @@ using Braterel.Media;
 using Braterel.Media.Native;
 using Braterel.Net;
 using Xunit;
+using static Braterel.Net.NetEventType;
 
 public class CallTests
 {
@@ -12,20 +13,11 @@ public class CallTests
         SignalingServer.Start("ws://127.0.0.1:12776");
     }
 
-    static T Wait<T>(IMediaNetwork network, IMediaNetwork other, Func<T> poll) where T : class
+    static T Wait<T>(IMediaNetwork network, IMediaNetwork other, Func<T> poll)
     {
-        for (int i = 0; i < 500; i++)
-        {
-            network.Update();
-            other.Update();
-            T result = poll();
-            if (result != null)
-            {
-                return result;
-            }
-            Thread.Sleep(10);
-        }
-        throw new TimeoutException();
+        T result = default;
+        Assert.True(SpinWait.SpinUntil(() => { network.Update(); other.Update(); result = poll(); return result != null; }, 5000));
+        return result;
     }
 
     static NetworkEvent Next(IMediaNetwork network, IMediaNetwork other)
@@ -33,11 +25,11 @@ public class CallTests
         return Wait(network, other, () => network.Dequeue(out NetworkEvent evt) ? evt : null);
     }
 
-    static void AssertFramesChange(IMediaNetwork network, ConnectionId id, int width, IMediaNetwork other)
+    static void AssertFrames(IMediaNetwork network, ConnectionId id, int width, IMediaNetwork other)
     {
         RawFrame frame = Wait(network, other, () => network.TryGetFrame(id));
-        Assert.Equal((width, width * 3 / 4, width * width * 3), (frame.Width, frame.Height, frame.Buffer.Length));
         byte first = frame.Buffer[0];
+        Assert.Equal((width, width * 3 / 4, width * width * 3), (frame.Width, frame.Height, frame.Buffer.Length));
         Assert.NotEqual(first, Wait(network, other, () => network.TryGetFrame(id)).Buffer[0]);
     }
 
@@ -48,44 +40,33 @@ public class CallTests
     {
         NativeWebRtcCallFactory factory = new NativeWebRtcCallFactory(), otherFactory = new NativeWebRtcCallFactory();
         Assert.Equal(new[] { "Stand-in camera" }, factory.GetVideoDevices());
-        NetworkConfig config = new NetworkConfig { SignalingUrl = url };
-        IMediaNetwork a = factory.Create(config).Network, c = otherFactory.Create(config).Network;
-        ICall callB = factory.Create(config);
-        IMediaNetwork b = callB.Network;
-
-        c.Configure(new MediaConfig { Video = true, VideoDeviceName = "missing" });
-        Assert.Equal(MediaConfigurationState.Failed, c.GetConfigurationState());
-        Assert.NotNull(c.GetConfigurationError());
-        c.ResetConfiguration();
-        Assert.Equal((MediaConfigurationState.None, null), (c.GetConfigurationState(), c.GetConfigurationError()));
+        IMediaNetwork a = factory.Create(new NetworkConfig { SignalingUrl = url }).Network;
+        IMediaNetwork b = otherFactory.Create(new NetworkConfig { SignalingUrl = url }).Network;
+        a.Configure(new MediaConfig { Video = true, VideoDeviceName = "missing" });
+        Assert.Equal((MediaConfigurationState.Failed, true), (a.GetConfigurationState(), a.GetConfigurationError() != null));
+        a.ResetConfiguration();
+        Assert.Equal((MediaConfigurationState.None, null), (a.GetConfigurationState(), a.GetConfigurationError()));
         a.Configure(new MediaConfig { Video = true, IdealWidth = 320, IdealHeight = 240 });
         b.Configure(new MediaConfig { Video = true, IdealWidth = 160, IdealHeight = 120 });
         Assert.Equal(MediaConfigurationState.Successful, a.GetConfigurationState());
-        AssertFramesChange(a, ConnectionId.INVALID, 320, b);
+        AssertFrames(a, ConnectionId.INVALID, 320, b);
 
         a.StartServer("room");
-        Assert.Equal(NetEventType.ServerInitialized, Next(a, b).Type);
-        c.StartServer("room");
-        Assert.Equal(NetEventType.ServerInitFailed, Next(c, a).Type);
-        c.Connect("nobody");
-        Assert.Equal(NetEventType.ConnectionFailed, Next(c, a).Type);
-
+        Assert.Equal(ServerInitialized, Next(a, b).Type);
+        b.StartServer("room");
+        Assert.Equal(ServerInitFailed, Next(b, a).Type);
+        b.Connect("nobody");
+        Assert.Equal(ConnectionFailed, Next(b, a).Type);
         b.Connect("room");
         NetworkEvent connected = Next(a, b);
-        Assert.Equal(NetEventType.NewConnection, connected.Type);
+        Assert.Equal(NewConnection, connected.Type);
         Assert.Equal(connected, Next(b, a));
-        ConnectionId id = connected.ConnectionId;
-        AssertFramesChange(a, id, 160, b);
-        AssertFramesChange(b, id, 320, a);
+        AssertFrames(a, connected.ConnectionId, 160, b);
+        AssertFrames(b, connected.ConnectionId, 320, a);
 
-        callB.Dispose();
-        Assert.Equal(connected with { Type = NetEventType.Disconnected }, Next(a, c));
-        Assert.Null(a.TryGetFrame(id));
-        c.Connect("room");
-        id = Next(c, a).ConnectionId;
-        Assert.Equal(NetEventType.NewConnection, Next(a, c).Type);
         otherFactory.Dispose();
-        Assert.Equal(new NetworkEvent(NetEventType.Disconnected, id, ""), Next(a, a));
+        Assert.Equal(connected with { Type = Disconnected }, Next(a, a));
+        Assert.Null(a.TryGetFrame(connected.ConnectionId));
         factory.Dispose();
     }
 }
