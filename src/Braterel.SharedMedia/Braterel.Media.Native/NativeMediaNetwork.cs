@@ -23,6 +23,7 @@ namespace Braterel.Media.Native
 
         public void Configure(MediaConfig config)
         {
+            DisposeLocalStream();
             mConfig = config;
             mConfigurationState = MediaConfigurationState.InProgress;
 
