@@ -24,8 +24,6 @@ namespace Braterel.Media.Native
         {
             base.OnSetup();
 
-            MediaConstraints constraints = new MediaConstraints();
-
             mPeer.OnAddStream = OnAddStream;
         }
 
